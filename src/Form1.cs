@@ -1,4 +1,3 @@
-using System.Drawing;
 using System.Windows.Forms;
 
 namespace Import_Export_Wizard
@@ -9,14 +8,11 @@ namespace Import_Export_Wizard
 
         public Form1()
         {
-            Text = "Import Export Wizard";
-            ClientSize = new Size(350, 170);
             string[] labels = { "Server", "Database", "Table", "DBF file" };
             for (int i = 0; i < boxes.Length; i++)
             {
                 Controls.Add(new Label { Text = labels[i], Left = 10, Top = 13 + 30 * i, Width = 70 });
-                boxes[i] = new TextBox { Left = 85, Top = 10 + 30 * i, Width = 250 };
-                Controls.Add(boxes[i]);
+                Controls.Add(boxes[i] = new TextBox { Left = 85, Top = 10 + 30 * i, Width = 190 });
             }
             Button export = new Button { Text = "Export", Left = 85, Top = 130 };
             export.Click += (s, e) => new SqlBatchSrc(boxes[0].Text, boxes[1].Text, boxes[2].Text, boxes[3].Text);
