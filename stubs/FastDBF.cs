@@ -1,5 +1,4 @@
-// Stand-in for the FastDBF library (not on NuGet here): what SqlBatchSrc calls, on a dBASE III
-// file whose header the dBASE driver wrote.
+// Stand-in for the FastDBF library (not on NuGet here): what SqlBatchSrc calls, on a dBASE III file.
 using System;
 using System.IO;
 using System.Text;
@@ -21,18 +20,18 @@ namespace SocialExplorer.IO.FastDBF
             Array.Resize(ref Header, BitConverter.ToInt16(Header, 8));
             stream.Read(Header, 32, Header.Length - 32);
             count = BitConverter.ToInt32(Header, 4);
+            stream.Seek(-1, SeekOrigin.End);
         }
 
         public void Write(DbfRecord record, bool clearAfterWrite)
         {
-            stream.Position = Header.Length + (long)count++ * record.Data.Length;
             stream.Write(record.Data, 0, record.Data.Length);
+            count++;
             if (clearAfterWrite) record.Data = new DbfRecord(Header).Data;
         }
 
         public void Close()
         {
-            stream.Position = Header.Length + (long)count * BitConverter.ToInt16(Header, 10);
             stream.WriteByte(0x1A);
             stream.Position = 4;
             stream.Write(BitConverter.GetBytes(count), 0, 4);
@@ -59,7 +58,6 @@ namespace SocialExplorer.IO.FastDBF
                 for (int p = 32; p < field; p += 32) offset += header[p + 16];
                 char type = (char)header[field + 11];
                 if (value != "" && type == 'D') value = DateTime.Parse(value).ToString("yyyyMMdd");
-                if (value != "" && type == 'L') value = bool.Parse(value) ? "T" : "F";
                 value = (type == 'N' ? value.PadLeft(width) : value.PadRight(width)).Substring(0, width);
                 Encoding.ASCII.GetBytes(value, 0, width, Data, offset);
             }

@@ -1,6 +1,5 @@
 /* Stand-in for the Microsoft dBASE ODBC driver (unixODBC): CREATE TABLE [<file>] (...)
    writes <Dbq>/<file> as an empty dBASE III table. */
-#define _GNU_SOURCE
 #include <sql.h>
 #include <stdio.h>
 #include <stdlib.h>
@@ -20,8 +19,7 @@ SQLRETURN SQLMoreResults(SQLHSTMT stmt) { return SQL_NO_DATA; }
 SQLRETURN SQLDriverConnect(SQLHDBC dbc, SQLHWND w, SQLCHAR *in, SQLSMALLINT len, SQLCHAR *out,
                            SQLSMALLINT max, SQLSMALLINT *outlen, SQLUSMALLINT completion)
 {
-    char *p = strcasestr((char *)in, "Dbq=");
-    if (p) sscanf(p + 4, "%4095[^;]", dbq);
+    sscanf(strstr((char *)in, "Dbq=") + 4, "%4095[^;]", dbq);
     return SQL_SUCCESS;
 }
 

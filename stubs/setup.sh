@@ -1,8 +1,7 @@
-# Sourced from the root: installs packages, builds and registers the dBASE driver stand-in,
-# makes a Kerberos realm and ticket for SSPI, starts the KDC and the SQL Server stand-in.
-p="mono-complete xvfb krb5-kdc krb5-admin-server krb5-user unixodbc unixodbc-dev"
+# Sourced from the root: installs, builds and starts the stand-ins, and a Kerberos KDC and ticket for SSPI.
+p="mono-complete xvfb krb5-kdc krb5-admin-server krb5-user unixodbc-dev"
 dpkg -s $p >/dev/null 2>&1 || { apt-get update && DEBIAN_FRONTEND=noninteractive apt-get install -y $p; }
-K=/tmp/import-export-wizard
+K=/tmp/wizard
 export KRB5_CONFIG=$K/krb5.conf KRB5_KDC_PROFILE=$K/krb5.conf ODBCSYSINI=$K
 if [ ! -e $K/db ]; then
   mkdir -p $K
@@ -11,8 +10,8 @@ if [ ! -e $K/db ]; then
   for u in $(id -un) MSSQLSvc/localhost; do kadmin.local -q "addprinc -pw wizard $u"; done
 fi
 pgrep -x krb5kdc >/dev/null || krb5kdc
-echo wizard | kinit $(id -un) >/dev/null
+echo wizard | kinit $(id -un)
 gcc -shared -fPIC -o stubs/libdbase.so stubs/dbase.c
 printf '[Microsoft dBASE Driver (*.dbf)]\nDriver=%s/stubs/libdbase.so\n' "$PWD" >$K/odbcinst.ini
 pkill -f stubs/sqlserver.py && sleep 1
-python3 stubs/sqlserver.py tests/Sales.sql >$K/sqlserver.log 2>&1 &
+python3 stubs/sqlserver.py tests/Sales.sql &>$K/sqlserver.log &

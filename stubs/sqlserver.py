@@ -1,5 +1,5 @@
-# Stand-in for SQL Server: TDS on localhost:1433 over SQLite, an in-memory database per
-# FILE.sql argument, named after the file. Sign-in is not checked.
+# Stand-in for SQL Server: TDS on localhost:1433 over SQLite, an in-memory database named
+# after each FILE.sql argument. Sign-in is not checked.
 import os, re, socketserver, sqlite3, struct, sys
 from datetime import datetime
 
@@ -7,7 +7,7 @@ databases = {}
 for path in sys.argv[1:]:
     db = databases[os.path.basename(path)[:-4]] = sqlite3.connect(':memory:', check_same_thread=False)
     db.executescript(open(path).read())
-# Declared type: TYPE_INFO of the nullable TDS type, and the format of a value.
+# TYPE_INFO and value format
 TYPES = {'INT': (b'\x26\x04', '<i'), 'BIGINT': (b'\x26\x08', '<q'), 'FLOAT': (b'\x6d\x08', '<d'),
          'DATETIME': (b'\x6f\x08', '<iI'), 'BIT': (b'\x68\x01', '<?')}
 
@@ -35,15 +35,15 @@ class Handler(socketserver.StreamRequestHandler):
                     self.wfile.write(struct.pack('>BBHI', 4, i + 8000 >= len(out), len(out[i:i + 8000]) + 8, 1) + out[i:i + 8000])
 
     def answer(self, kind, m):
-        if kind == 0x12:  # PRELOGIN: ENCRYPTION NOT_SUP, so that no TLS starts
+        if kind == 0x12:  # PRELOGIN: ENCRYPTION NOT_SUP, so no TLS
             return b'\0\0\x0b\0\x06\x01\0\x11\0\x01\xff\x10\0\0\0\0\0\x02'
-        if kind == 0x10:  # LOGIN7: LOGINACK, DONE
+        if kind == 0x10:  # LOGIN7
             offset, length = struct.unpack_from('<HH', m, 68)
             self.db = databases[m[offset:offset + 2 * length].decode('utf-16-le')]
             return b'\xad\x10\0\x01\x74\0\0\x04\x03S\0Q\0L\0\x10\0\0\0\xfd' + bytes(12)
         sql = re.sub(r'SET \w+ \w+;', '', m[struct.unpack_from('<I', m)[0]:].decode('utf-16-le'))
         rows = self.db.execute(re.sub(r'top (\d+)(.*)', r'\2 limit \1', sql, flags=re.S))
-        types = dict(self.db.execute('select name, upper(type) from pragma_table_info(?)', re.findall(r'from (\w+)', sql)))
+        types = dict(self.db.execute('select name, type from pragma_table_info(?)', re.findall(r'from (\w+)', sql)))
         names = [c[0] for c in rows.description]
         out = struct.pack('<BH', 0x81, len(names))
         for name in names:
@@ -54,5 +54,4 @@ class Handler(socketserver.StreamRequestHandler):
         return out + b''.join(rows) + struct.pack('<BHHQ', 0xfd, 0x10, 0xc1, len(rows))
 
 
-socketserver.ThreadingTCPServer.allow_reuse_address = True
 socketserver.ThreadingTCPServer(('localhost', 1433), Handler).serve_forever()

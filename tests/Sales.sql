@@ -1,3 +1,3 @@
-CREATE TABLE people (id INT, name VARCHAR(12), born DATETIME, height FLOAT, visits BIGINT, active BIT);
-INSERT INTO people VALUES (1, 'Ada Lovelace', '1815-12-10 08:30:00', 1.65, 3000000000, 1),
+CREATE TABLE people (id INT, name VARCHAR(4), born DATETIME, height FLOAT, visits BIGINT, active BIT);
+INSERT INTO people VALUES (1, 'Ada', '1815-12-10 08:30:00', 1.65, 3000000000, 1),
   (2, 'Alan', '1912-06-23', 1.8, -7, 0), (3, NULL, NULL, NULL, NULL, NULL);
