@@ -10,7 +10,6 @@ namespace SocialExplorer.IO.FastDBF
         FileStream stream;
         int count;
 
-        // Record count at 4, header and record length at 8 and 10, field descriptors from 32.
         public byte[] Header = new byte[32];
 
         public void Open(string path, FileMode mode)
@@ -27,7 +26,6 @@ namespace SocialExplorer.IO.FastDBF
         {
             stream.Write(record.Data, 0, record.Data.Length);
             count++;
-            if (clearAfterWrite) record.Data = new DbfRecord(Header).Data;
         }
 
         public void Close()

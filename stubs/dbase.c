@@ -1,5 +1,4 @@
-/* Stand-in for the Microsoft dBASE ODBC driver (unixODBC): CREATE TABLE [<file>] (...)
-   writes <Dbq>/<file> as an empty dBASE III table. */
+/* Stand-in for the Microsoft dBASE ODBC driver (unixODBC): CREATE TABLE writes an empty dBASE III file. */
 #include <sql.h>
 #include <stdio.h>
 #include <stdlib.h>
@@ -9,8 +8,6 @@
 static char dbq[4096];
 
 SQLRETURN SQLAllocHandle(SQLSMALLINT type, SQLHANDLE in, SQLHANDLE *out) { *out = dbq; return SQL_SUCCESS; }
-
-SQLRETURN SQLFreeHandle(SQLSMALLINT type, SQLHANDLE h) { return SQL_SUCCESS; }
 
 SQLRETURN SQLFreeStmt(SQLHSTMT stmt, SQLUSMALLINT option) { return SQL_SUCCESS; }
 

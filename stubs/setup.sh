@@ -1,4 +1,4 @@
-# Sourced from the root: installs, builds and starts the stand-ins, and a Kerberos KDC and ticket for SSPI.
+# Sourced from the root: installs and starts the stand-ins, and Kerberos for SSPI.
 p="mono-complete xvfb krb5-kdc krb5-admin-server krb5-user unixodbc-dev"
 dpkg -s $p >/dev/null 2>&1 || { apt-get update && DEBIAN_FRONTEND=noninteractive apt-get install -y $p; }
 K=/tmp/wizard
