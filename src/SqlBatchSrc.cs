@@ -63,7 +63,7 @@ namespace Import_Export_Wizard
                 sb.Append(" [" + bDs.Tables[0].Columns[i].ColumnName + "] ");
                 if (bDs.Tables[0].Columns[i].DataType == System.Type.GetType("System.String"))
                 {
-                    sb.Append("VARCHAR(" + bDs.Tables[0].Columns[i].MaxLength.ToString() + "),");
+                    sb.Append("VARCHAR(" + Math.Min(bDs.Tables[0].Columns[i].MaxLength, 254).ToString() + "),");
                 }
                 else if ((bDs.Tables[0].Columns[i].DataType == System.Type.GetType("System.Double")) || (bDs.Tables[0].Columns[i].DataType == System.Type.GetType("System.Decimal")))
                 {
@@ -84,6 +84,10 @@ namespace Import_Export_Wizard
                 else if (bDs.Tables[0].Columns[i].DataType == System.Type.GetType("System.Boolean"))
                 {
                     sb.Append("BIT,");
+                }
+                else
+                {
+                    sb.Append("VARCHAR(254),");
                 }
             }
             // Drops the comma that follows the last column definition.
@@ -118,6 +122,7 @@ namespace Import_Export_Wizard
                     dbfDa.Write(rec, true);
                 }
                 sr.Close();
+                bConn.Close();
                 dbfDa.Close();
             } catch (IOException exc) {
                 MessageBox.Show(exc.ToString() + "\n\nUsually this happens when the file size exceeds 2.0 GB.", "IOException Error", MessageBoxButtons.OK, MessageBoxIcon.Error);

@@ -7,9 +7,8 @@ databases = {}
 for path in sys.argv[1:]:
     db = databases[os.path.basename(path)[:-4]] = sqlite3.connect(':memory:', check_same_thread=False)
     db.executescript(open(path).read())
-# TYPE_INFO and value format
 TYPES = {'INT': (b'\x26\x04', '<i'), 'BIGINT': (b'\x26\x08', '<q'), 'FLOAT': (b'\x6d\x08', '<d'),
-         'DATETIME': (b'\x6f\x08', '<iI'), 'BIT': (b'\x68\x01', '<?')}
+         'DATETIME': (b'\x6f\x08', '<iI'), 'BIT': (b'\x68\x01', '<?'), 'TINYINT': (b'\x26\x01', '<B')}
 
 
 def value(decl, v):
@@ -35,7 +34,7 @@ class Handler(socketserver.StreamRequestHandler):
                     self.wfile.write(struct.pack('>BBHI', 4, i + 8000 >= len(out), len(out[i:i + 8000]) + 8, 1) + out[i:i + 8000])
 
     def answer(self, kind, m):
-        if kind == 0x12:  # PRELOGIN: ENCRYPTION NOT_SUP, so no TLS
+        if kind == 0x12:  # PRELOGIN: no TLS
             return b'\0\0\x0b\0\x06\x01\0\x11\0\x01\xff\x10\0\0\0\0\0\x02'
         if kind == 0x10:  # LOGIN7
             offset, length = struct.unpack_from('<HH', m, 68)

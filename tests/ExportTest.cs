@@ -23,6 +23,8 @@ namespace Import_Export_Wizard
                 "           2Alan19120623                 1.8                  -7F" +
                 "           3                                                     \x1a",
                 Encoding.ASCII.GetString(dbf).Substring(BitConverter.ToInt16(dbf, 8)));
+            new SqlBatchSrc("localhost", "Sales", "notes", path);
+            Assert.EndsWith(" 200".PadRight(255) + "hi".PadRight(254) + "\x1a", File.ReadAllText(path));
         }
     }
 }
