@@ -129,11 +129,11 @@ namespace Import_Export_Wizard
             }
         }
 
-        private void createDbfTable(String temp)
+        private void createDbfTable(String sql)
         {
             OdbcConnection dbfConn = new OdbcConnection("Driver={Microsoft dBASE Driver (*.dbf)};DriverID=277;Dbq=" + f.DirectoryName + ";");
             dbfConn.ConnectionTimeout = 100000;
-            OdbcCommand dbfQry = new OdbcCommand(temp, dbfConn);
+            OdbcCommand dbfQry = new OdbcCommand(sql, dbfConn);
 
             // Clears any earlier file so CREATE TABLE does not meet an existing table. Deleting a
             // missing file does nothing.
