@@ -44,8 +44,7 @@ namespace Import_Export_Wizard
             DataSet bDs = new DataSet();
             bConn.ConnectionString = @"Data Source=" + server + ";Initial Catalog=" + database + ";Integrated Security=SSPI;Connection Timeout=100000";
 
-            SqlCommand bCmd = new SqlCommand("select top 1 * from " + table);
-            bDa = new SqlDataAdapter(bCmd.CommandText, bConn);
+            bDa = new SqlDataAdapter("select top 1 * from " + table, bConn);
             bDa.Fill(bDs);
             // Fill alone leaves MaxLength at -1. Loading the schema sets the real string widths
             // used for VARCHAR below.
