@@ -52,7 +52,6 @@ namespace Import_Export_Wizard
 
             StringBuilder sb = new StringBuilder();
 
-            sb.Append("");
             // The file name, extension included, serves as the table name; the driver resolves it
             // inside the Dbq directory.
             sb.Append("CREATE TABLE [" + f.Name + "] (");
